@@ -264,15 +264,15 @@ namespace YouTubeLibrary
         /// <returns>True if the authentication was sucessful, false if it was not</returns>
         public bool AuthenticateUser(string accessToken, string refreshToken, DateTime tokenExpiry)
         {
-            if (String.IsNullOrEmpty(accessToken) || String.IsNullOrEmpty(refreshToken))
+            if (String.IsNullOrEmpty(refreshToken))
             {
                 return false;
             }
 
             _oAuthParameters.RefreshToken = refreshToken;
 
-            // An expired token is refreshed with the saved refresh token. accessToken must still
-            // be non-empty to get past the check above, even when it is about to be replaced.
+            // An expired token, which may be given as string.Empty, is refreshed with the saved
+            // refresh token.
             if (DateTime.Now > tokenExpiry)
             {
                 OAuthUtil.RefreshAccessToken(_oAuthParameters);

@@ -30,14 +30,16 @@ namespace GalvavoCommonDotNet
 				// For exactly one day left, the singular tooltip format replaces the plural one.
 				if (viewModel.NumberOfDaysLeftInTrial == 1)
 				{
-					tooltip.ContentStringFormat = GalvavoCommonDotNetRes.Resources.DayRemainsToolTip;
+					tooltip.ContentStringFormat = Properties.Resources.DayRemainsToolTip;
 				}
 			}
 
 			AddHandler(Hyperlink.RequestNavigateEvent, new RoutedEventHandler(OnNavigationRequest));
 
 			Activated += MessageCenterWindowActivated;
-			System.Windows.VisualStateManager.GoToElementState(grid, "DefaultState", false);
+			// The visual states follow MessageCenterState's declaration order.
+			string[] stateNames = { "DefaultState", "ExpiredExtendableState", "ExpiredState" };
+			System.Windows.VisualStateManager.GoToElementState(grid, stateNames[(int)viewModel.State], false);
 		}
 
 		private void MessageCenterWindowActivated(object sender, EventArgs e)

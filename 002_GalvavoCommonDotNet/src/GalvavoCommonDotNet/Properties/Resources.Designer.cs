@@ -34,5 +34,11 @@ namespace GalvavoCommonDotNet.Properties {
                 resourceCulture = value;
             }
         }
+        
+        internal static string DayRemainsToolTip {
+            get {
+                return ResourceManager.GetString("DayRemainsToolTip", resourceCulture);
+            }
+        }
     }
 }

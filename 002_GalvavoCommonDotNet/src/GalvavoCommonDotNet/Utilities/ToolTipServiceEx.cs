@@ -61,11 +61,10 @@ namespace GalvavoCommonDotNet.Utilities
         /// <returns>Coerced or default value</returns>
         private static object onToolTipExCoerceValue(DependencyObject d, object baseValue)
         {
-            // A null value also falls through here, so clearing the property still sets an empty
-            // ToolTip rather than none.
-            if (baseValue is ToolTip)
+            // Null stays null, so clearing the property leaves the element without a ToolTip.
+            if (baseValue == null || baseValue is ToolTip)
             {
-                // User specified the ToolTip object, so we use it
+                // User specified the ToolTip object (or none), so we use it
                 return baseValue;
             }
 
