@@ -207,7 +207,7 @@ namespace YouTubeServerStandIn
 				.Any(control => (string)control.Attribute("action") == "list" && (string)control.Attribute("permission") == "denied");
 			UploadedVideo video = new UploadedVideo
 			{
-				Id = NewId(),
+				Id = RandomText(11),
 				Title = (string)entry.Element(Atom + "title"),
 				Category = tags.Where(tag => (string)tag.Attribute("scheme") == CategoryScheme).Select(tag => tag.Value).FirstOrDefault(),
 				DeveloperTags = tags.Where(tag => (string)tag.Attribute("scheme") == DeveloperTagScheme).Select(tag => tag.Value).ToList(),
@@ -274,11 +274,6 @@ namespace YouTubeServerStandIn
 				tokens.Add(token);
 				return token;
 			}
-		}
-
-		private string NewId()
-		{
-			return RandomText(11);
 		}
 
 		private string RandomText(int length)
