@@ -218,6 +218,11 @@ namespace YouTubeLibrary.Tests
             Assert.Null(result.Item1);
             Assert.True(result.Item2);
             Assert.Throws<GetVideoIdFailedException>(() => lib.GetVideoId());
+
+            // The cancelled body never finished, so after one whole upload the server holds just that one.
+            lib.UploadProgressHandler = null;
+            Upload(lib, Privacy.Public, _video);
+            Assert.Equal(lib.GetVideoId(), _server.Videos.Single().Id);
         }
 
         [Fact]

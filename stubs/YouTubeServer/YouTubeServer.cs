@@ -196,7 +196,14 @@ namespace YouTubeServerStandIn
 			string boundary = request.ContentType.Split(new[] { "boundary=" }, StringSplitOptions.None)[1].Trim('"');
 			MemoryStream body = new MemoryStream();
 			request.InputStream.CopyTo(body);
-			List<string> parts = latin1.GetString(body.ToArray()).Split(new[] { "--" + boundary }, StringSplitOptions.None)
+			string text = latin1.GetString(body.ToArray());
+			// A body that ended early, as a cancelled upload's does, is not a video.
+			if (body.Length < request.ContentLength64 || !text.TrimEnd().EndsWith("--" + boundary + "--"))
+			{
+				Write(response, 400, "text/plain", "Incomplete upload");
+				return;
+			}
+			List<string> parts = text.Split(new[] { "--" + boundary }, StringSplitOptions.None)
 				.Skip(1).Where(part => !part.StartsWith("--")).ToList();
 			string[] entryPart = SplitPart(parts[0]);
 			string[] mediaPart = SplitPart(parts[1]);
