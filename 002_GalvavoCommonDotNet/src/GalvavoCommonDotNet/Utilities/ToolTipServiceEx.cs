@@ -137,9 +137,23 @@ namespace GalvavoCommonDotNet.Utilities
         {
             if (sender is FrameworkElement element)
             {
-                // After unload the ToolTip stays set but the open and close handlers are gone, so
-                // fade-out suppression stops for that element.
+                // After unload the ToolTip stays set; the handlers come back when the element is
+                // loaded again.
                 DetachHandlers(element);
+                element.Loaded += element_Loaded;
+            }
+        }
+
+        /// <summary>
+        /// Handles Loaded event after an unload.
+        /// </summary>
+        private static void element_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is FrameworkElement element)
+            {
+                element.Loaded -= element_Loaded;
+                DetachHandlers(element);
+                AttachHandlers(element);
             }
         }
 
