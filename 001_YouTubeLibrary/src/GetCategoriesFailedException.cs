@@ -42,6 +42,7 @@ namespace YouTubeLibrary
         /// <param name="info">The <see cref="SerializationInfo" /> that holds the serialized object data about the exception being thrown.</param>
         /// <param name="context">The <see cref="StreamingContext" /> that contains contextual information about the source or destination.</param>
         protected GetCategoriesFailedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
     }

@@ -160,10 +160,12 @@ namespace YouTubeLibrary
 
         private XDocument GetUserDetails()
         {
-            Stream feedStream = _service.Query(new Uri("https://gdata.youtube.com/feeds/api/users/default?v=2.1"));
-            XmlReader feedReader = XmlReader.Create(feedStream);
-            XDocument doc = XDocument.Load(feedReader);
-            return doc;
+            using (Stream feedStream = _service.Query(new Uri("https://gdata.youtube.com/feeds/api/users/default?v=2.1")))
+            using (XmlReader feedReader = XmlReader.Create(feedStream))
+            {
+                XDocument doc = XDocument.Load(feedReader);
+                return doc;
+            }
         }
 
         /// <summary>
