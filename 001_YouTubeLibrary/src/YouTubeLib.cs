@@ -22,8 +22,8 @@ namespace YouTubeLibrary
     {
         #region Constants
 
-        private const string _videoId = "{ID}";
-        private const string _videoUrlId = "{URL}";
+        private const string _videoIdPlaceholder = "{ID}";
+        private const string _videoUrlPlaceholder = "{URL}";
         private const string _standardVideoUrl = "http://www.youtube.com/watch?v={ID}";
         private const string _embedVideoUrl = "http://www.youtube.com/embed/{ID}";
         private const string _embedCode = "<iframe title=\"YouTube video player\" class=\"youtube-player\" type=\"text/html\" width=\"640\" height=\"385\" src=\"{URL}\" frameborder=\"0\" allowFullScreen></iframe>";
@@ -454,7 +454,7 @@ namespace YouTubeLibrary
                 string embedcode = _embedCode;
                 // The embed URL goes in as the iframe src. The player size is fixed at 640 by 385
                 // in the template.
-                embedcode = embedcode.Replace(_videoUrlId, videoUrl);
+                embedcode = embedcode.Replace(_videoUrlPlaceholder, videoUrl);
 
                 return embedcode;
             }
@@ -481,7 +481,7 @@ namespace YouTubeLibrary
                 videoUrl = videoUrl + "&" + _hdTag;
             }
 
-            videoUrl = videoUrl.Replace(_videoId, videoId);
+            videoUrl = videoUrl.Replace(_videoIdPlaceholder, videoId);
 
             return videoUrl;
         }
@@ -526,7 +526,7 @@ namespace YouTubeLibrary
             }
 
             // {ID} is replaced last so that placeholders in the appended tags get the same id too.
-            videoUrl = videoUrl.Replace(_videoId, videoId);
+            videoUrl = videoUrl.Replace(_videoIdPlaceholder, videoId);
 
             return videoUrl;
         }
