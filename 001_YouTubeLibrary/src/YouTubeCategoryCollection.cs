@@ -35,8 +35,7 @@ namespace YouTubeLibrary
             {
                 return new YouTubeCategory();
             }
-            YouTubeCategory base_obj = new YouTubeCategory();
-            return base_obj.CreateAtomSubElement(reader, parser);
+            return new YouTubeCategory().CreateAtomSubElement(reader, parser);
         }
         /// <summary>
         /// Null because this collection is only a parse target and is never written out as its own

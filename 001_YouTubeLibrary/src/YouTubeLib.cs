@@ -163,8 +163,7 @@ namespace YouTubeLibrary
             using (Stream feedStream = _service.Query(new Uri("https://gdata.youtube.com/feeds/api/users/default?v=2.1")))
             using (XmlReader feedReader = XmlReader.Create(feedStream))
             {
-                XDocument doc = XDocument.Load(feedReader);
-                return doc;
+                return XDocument.Load(feedReader);
             }
         }
 
@@ -238,8 +237,7 @@ namespace YouTubeLibrary
             // The same redirect URI must still be set in _oAuthParameters when AuthenticateUser
             // exchanges the callback code.
             _oAuthParameters.RedirectUri = callbackUrl; //this has to be an exact match of one of what you have provided as an acceptable redirect in the api console
-            string uri = OAuthUtil.CreateOAuth2AuthorizationUrl(_oAuthParameters);
-            return uri;
+            return OAuthUtil.CreateOAuth2AuthorizationUrl(_oAuthParameters);
         }
 
         /// <summary>
@@ -297,14 +295,12 @@ namespace YouTubeLibrary
             {
                 // The service is only built once both tokens are present. Every upload and
                 // user-details call needs _service, so they fail before authentication.
-                string developerKey = _youTubeDevKey;
-                string applicationName = _applicationName;
-                GOAuth2RequestFactory requestFactory = new GOAuth2RequestFactory(ServiceNames.YouTube, applicationName, this._oAuthParameters);
+                GOAuth2RequestFactory requestFactory = new GOAuth2RequestFactory(ServiceNames.YouTube, _applicationName, this._oAuthParameters);
                 // A long timeout, because the same factory carries the whole file upload in a
                 // single request.
                 requestFactory.Timeout = 24 * 60 * 60 * 1000; // 24 hours
 
-                _service = new YouTubeService(applicationName, developerKey);
+                _service = new YouTubeService(_applicationName, _youTubeDevKey);
                 _service.RequestFactory = requestFactory;
                 // Handlers are attached to each new service. ClearAuthentication drops the old
                 // service, so no old handlers fire for it.
@@ -451,12 +447,9 @@ namespace YouTubeLibrary
             try
             {
                 string videoUrl = this.GetEmbedUrl(hdTag, autoplayTag, loopTag);
-                string embedcode = _embedCode;
                 // The embed URL goes in as the iframe src. The player size is fixed at 640 by 385
                 // in the template.
-                embedcode = embedcode.Replace(_videoUrlPlaceholder, videoUrl);
-
-                return embedcode;
+                return _embedCode.Replace(_videoUrlPlaceholder, videoUrl);
             }
             catch (GetVideoIdFailedException)
             {
@@ -592,8 +585,7 @@ namespace YouTubeLibrary
                 string url = "http://gdata.youtube.com/schemas/2007/categories.cat";
                 if (inLangList)
                 {
-                    string append = string.Format("?hl={0}", desiredCulture);
-                    url += append;
+                    url += string.Format("?hl={0}", desiredCulture);
                 }
 
                 AtomCategoryCollection categoryCollection = YouTubeQuery.GetCategories(new Uri(url), new YouTubeCategoryCollection());
