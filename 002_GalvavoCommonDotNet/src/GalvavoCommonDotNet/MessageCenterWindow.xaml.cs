@@ -98,7 +98,7 @@ namespace GalvavoCommonDotNet
 		{
 			// Unsubscribes so the handler runs after the first render only.
 			ContentRendered -= MessageCenterWindowOnContentRendered;
-			var interopHelper = new WindowInteropHelper(this) { Owner = IntPtr.Zero };
+			new WindowInteropHelper(this).Owner = IntPtr.Zero;
 		}
 	}
 }

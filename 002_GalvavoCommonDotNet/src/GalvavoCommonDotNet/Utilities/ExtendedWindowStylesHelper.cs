@@ -13,10 +13,8 @@ namespace GalvavoCommonDotNet.Utilities
 			IntPtr hwnd = new WindowInteropHelper(window).Handle;
 
 			int extendedWindowStyles = 
-				(int)User32.GetWindowLong(hwnd, User32.WindowLongIndex.GWL_EXSTYLE);
+				User32.GetWindowLong(hwnd, User32.WindowLongIndex.GWL_EXSTYLE);
 
-			extendedWindowStyles = 
-				(int)User32.GetWindowLong(hwnd, User32.WindowLongIndex.GWL_EXSTYLE);
 			if (isToolWindow)
 			{
 				// Only the tool-window bit changes; the other extended styles read above are

@@ -53,7 +53,7 @@ namespace GalvavoCommonDotNet.Utilities
 				//Find out what screen we are looking at, and map coordinates to WPF 
 				WinForms.Screen screen = WinForms.Screen.FromPoint(new System.Drawing.Point(winRect.Left, winRect.Top));
 				// The taskbar is keyed by the screen holding its top-left corner.
-				int screenIndex = (int)ScreenHelper.GetScreenIndexFromScreen(screen);
+				int screenIndex = ScreenHelper.GetScreenIndexFromScreen(screen);
 
 				Rect barRect = new Rect(winRect.Left, winRect.Top, (winRect.Right - winRect.Left), (winRect.Bottom - winRect.Top));
 
