@@ -47,7 +47,7 @@ namespace GalvavoCommonDotNet
 			// Runs once: hyperlinks exist by the first activation, and repeated activations would
 			// stack duplicate hover handlers.
 			Activated -= MessageCenterWindowActivated;
-			foreach (var hyperlink in GetVisuals(this).OfType<Hyperlink>())
+			foreach (var hyperlink in GetLogicalDescendants(this).OfType<Hyperlink>())
 				AssignHyperlinkHoverEvents(hyperlink);
 		}
 
@@ -63,14 +63,14 @@ namespace GalvavoCommonDotNet
 			hyperlink.MouseLeave += (sender, e) => hyperlink.Foreground = _hyperlinkForegroundCache;
 		}
 
-		private static IEnumerable<DependencyObject> GetVisuals(DependencyObject root)
+		private static IEnumerable<DependencyObject> GetLogicalDescendants(DependencyObject root)
 		{
 			// Walks the logical tree depth-first, yielding each child before its descendants.
 			foreach (DependencyObject child in LogicalTreeHelper.GetChildren(root).OfType<DependencyObject>())
 			{
 				yield return child;
-				foreach (DependencyObject descendants in GetVisuals(child))
-					yield return descendants;
+				foreach (DependencyObject descendant in GetLogicalDescendants(child))
+					yield return descendant;
 			}
 		}
 

@@ -61,8 +61,8 @@ namespace GalvavoCommonDotNet.Utilities
 
 		        // The action runs on a parent before its children, and matches are still searched
 		        // beneath every match.
-		        if (child is T child2)
-			        action(child2);
+		        if (child is T matchingChild)
+			        action(matchingChild);
 
 		        child.ForEachChildInVisualTree<T>(action);
 	        }
